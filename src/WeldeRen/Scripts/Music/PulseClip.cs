@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace WeldeRen.Scripts.Music
+{
+    [CreateAssetMenu(fileName = "PlayerClass", menuName = "WeldeRen/Music/PulseClip")]
+    public class PulseClip : ScriptableObject
+    {
+        [SerializeField] private float startPoint;
+        [SerializeField] private float startDelay;
+        [SerializeField] private AudioClip audioClip;
+
+        public void PlayCLip(AudioSource audioSource)
+        {
+            audioSource.time = startPoint;
+            audioSource.clip = audioClip;
+            audioSource.PlayDelayed(startDelay);
+        }
+    }
+}
