@@ -1,0 +1,8 @@
+namespace WeldeRen.Scripts.Enums
+{
+    public enum AnimationType
+    {
+        OriginToTarget,
+        TargetToOrigin
+    }
+}

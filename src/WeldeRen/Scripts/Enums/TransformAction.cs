@@ -1,0 +1,11 @@
+namespace WeldeRen.Scripts.Enums
+{
+    public enum TransformAction
+    {
+        ScaleTransform,
+        MoveTransformLocal,
+        MoveTransformWorld,
+        RotateTransformLocal,
+        RotateTransformWorld
+    }
+}
