@@ -34,15 +34,14 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { texture = texture, rect = rect };
     }
 
     public class AudioClip : Object
     {
     }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         public float time;
         public AudioClip clip;
@@ -66,9 +65,7 @@ namespace UnityEngine
 
         public WWW(string url) => request = UnityWebRequest.Get(url);
 
-        public bool isDone => request.isDone;
-        public string error => request.error;
-        internal override bool keepWaiting => !isDone;
+        internal override bool keepWaiting => !request.isDone;
 
         // The downloaded image, or a small placeholder when the download or the decoding failed.
         public Texture2D texture => decoded ??= Decode(request.data);
@@ -105,7 +102,6 @@ namespace UnityEngine.Networking
         volatile bool done;
 
         public byte[] data { get; private set; }
-        public string error { get; private set; }
         public bool isDone => done;
 
         public static UnityWebRequest Get(string uri)
@@ -121,9 +117,9 @@ namespace UnityEngine.Networking
             {
                 data = await client.GetByteArrayAsync(uri);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
+                // A failed download leaves no data.
             }
             done = true;
         }
