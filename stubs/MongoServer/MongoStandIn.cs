@@ -158,7 +158,8 @@ namespace MongoServer
                     case "ismaster":
                         return new BsonDocument { { "ismaster", true }, { "isWritablePrimary", true }, { "helloOk", true }, { "maxWireVersion", 21 }, { "minWireVersion", 0 }, { "connectionId", connection }, { "ok", 1 } };
                     case "find":
-                        var found = new BsonArray(Collection(database, collection).Where(d => Matches(d, command.GetValue("filter", new BsonDocument()).AsBsonDocument)));
+                        var filter = command.GetValue("filter", new BsonDocument()).AsBsonDocument;
+                        var found = new BsonArray(Collection(database, collection).Where(d => Matches(d, filter)));
                         return new BsonDocument { { "cursor", new BsonDocument { { "firstBatch", found }, { "id", 0L }, { "ns", database + "." + collection } } }, { "ok", 1 } };
                     case "insert":
                         var documents = command["documents"].AsBsonArray.Select(d => d.AsBsonDocument).ToList();

@@ -59,7 +59,7 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            var behaviours = objects.Where(g => g && g.inScene && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            var behaviours = Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
             foreach (var behaviour in behaviours.Where(b => b.awoken && !b.started))
             {
                 behaviour.started = true;
