@@ -46,10 +46,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ADatabaseNameSetInTheSettingsWinsOverTheOverride()
+        public void TheOverrideWinsOverADatabaseNameSetInTheSettings()
         {
-            Load(Url, databaseName: "Survival");
-            MongoController.SetOverrideDatabaseName("Other");
+            Load(Url, databaseName: "Other");
+            Assert.Empty(MongoController.ReturnCollectionValues("LinkAccount"));
+            MongoController.SetOverrideDatabaseName("Survival");
             Assert.Single(MongoController.ReturnCollectionValues("LinkAccount"));
         }
 

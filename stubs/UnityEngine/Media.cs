@@ -44,7 +44,10 @@ namespace UnityEngine
     public class AudioSource : Component
     {
         public float time;
-        public AudioClip clip;
+        AudioClip current;
+
+        // As in Unity, a newly set clip plays from its beginning.
+        public AudioClip clip { get => current; set => (current, time) = (value, 0); }
         float startsAt = float.PositiveInfinity;
 
         // The stand-in's record of every clip it was told to play.
@@ -58,12 +61,17 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : YieldInstruction
+    public class WWW : YieldInstruction, IDisposable
     {
         readonly UnityWebRequest request;
         Texture2D decoded;
 
         public WWW(string url) => request = UnityWebRequest.Get(url);
+
+        // The stand-in holds no native buffers to release.
+        public void Dispose()
+        {
+        }
 
         internal override bool keepWaiting => !request.isDone;
 

@@ -18,9 +18,9 @@ namespace WeldeRen.MongoDB
 
         private string ReturnDatabaseName(string overrideDatabaseName)
         {
-            if (!string.IsNullOrEmpty(databaseName))
-                return databaseName;
-            return overrideDatabaseName;
+            if (!string.IsNullOrEmpty(overrideDatabaseName))
+                return overrideDatabaseName;
+            return databaseName;
         }
     }
 }

@@ -4,6 +4,7 @@ using WeldeRen.Scripts.Transformm;
 using TMPro;
 using UnityEngine;
 using System.Collections;
+using System.Linq;
 
 namespace DrabeLix.Scripts.ToolMenu
 {
@@ -66,7 +67,7 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(messageHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerChat = currentAccount.playerChatList;
+            var playerChat = currentAccount.playerChatList.ToList();
             playerChat.Reverse();
             foreach (var bsonDocument in playerChat)
             {
@@ -80,7 +81,7 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(actionHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerAction = currentAccount.playerActionList;
+            var playerAction = currentAccount.playerActionList.ToList();
             playerAction.Reverse();
             foreach (var bsonDocument in playerAction)
             {
@@ -94,7 +95,7 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(commandHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerCommand = currentAccount.playerCommandList;
+            var playerCommand = currentAccount.playerCommandList.ToList();
             playerCommand.Reverse();
             foreach (var bsonDocument in playerCommand)
             {

@@ -31,7 +31,7 @@ namespace WeldeRen.Scripts.Image
 
         private IEnumerator DownloadImage(string url)
         {
-            var www = new WWW(url);
+            using var www = new WWW(url);
             yield return www;
             var imageSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f));
             downloadedImages[url] = imageSprite;

@@ -11,8 +11,8 @@ namespace WeldeRen.Scripts.Music
 
         public void PlayCLip(AudioSource audioSource)
         {
-            audioSource.time = startPoint;
             audioSource.clip = audioClip;
+            audioSource.time = startPoint;
             audioSource.PlayDelayed(startDelay);
         }
     }

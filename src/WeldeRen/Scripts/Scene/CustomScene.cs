@@ -74,13 +74,15 @@ namespace WeldeRen.Scripts.Scene
             yield return new WaitForSeconds(delayStartLoading);
             startedAsyncLoadInt?.Invoke(sceneIndex);
             var operation = SceneManager.LoadSceneAsync(sceneIndex);
+            var finished = false;
             while (!operation.isDone)
             {
                 var progress = Mathf.Clamp01(operation.progress / .9f);
                 if(loadingScrollbar != null)
                     loadingScrollbar.size = progress;
-                if (progress > .9f)
+                if (progress > .9f && !finished)
                     finishedAsyncLoadInt?.Invoke(sceneIndex);
+                finished = progress > .9f;
                 yield return null;
             }
         }   
@@ -92,13 +94,15 @@ namespace WeldeRen.Scripts.Scene
             yield return new WaitForSeconds(delayStartLoading);
             var operation = SceneManager.LoadSceneAsync(sceneName);
             startedAsyncLoadString?.Invoke(sceneName);
+            var finished = false;
             while (!operation.isDone)
             {
                 var progress = Mathf.Clamp01(operation.progress / .9f);
                 if(loadingScrollbar != null)
                     loadingScrollbar.size = progress;
-                if (progress > .9f)
+                if (progress > .9f && !finished)
                     finishedAsyncLoadString?.Invoke(sceneName);
+                finished = progress > .9f;
                 yield return null;
             }
         }
