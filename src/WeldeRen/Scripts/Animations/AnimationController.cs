@@ -115,15 +115,15 @@ namespace WeldeRen.Scripts.Animations
                 case AnimationType.TargetToOrigin:
                     if (transformAction == TransformAction.RotateTransformLocal)
                     {
-                        var originalPosition = animatedTransform.localRotation;
+                        var originalRotation = animatedTransform.localRotation;
                         animatedTransform.localRotation = quaternion;
-                        animationTransforms.Add(new AnimationTransform(transformAction, animatedTransform, originalPosition, transformSpeed, cancelDistance));
+                        animationTransforms.Add(new AnimationTransform(transformAction, animatedTransform, originalRotation, transformSpeed, cancelDistance));
                     }
                     else
                     {
-                        var originalPosition = animatedTransform.rotation;
+                        var originalRotation = animatedTransform.rotation;
                         animatedTransform.rotation = quaternion;
-                        animationTransforms.Add(new AnimationTransform(transformAction, animatedTransform, originalPosition, transformSpeed, cancelDistance));
+                        animationTransforms.Add(new AnimationTransform(transformAction, animatedTransform, originalRotation, transformSpeed, cancelDistance));
                     }
                     break;
             }
