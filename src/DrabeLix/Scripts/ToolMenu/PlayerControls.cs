@@ -67,12 +67,12 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(messageHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerChat = currentAccount.playerChatList.ToList();
-            playerChat.Reverse();
-            foreach (var bsonDocument in playerChat)
+            var playerChats = currentAccount.playerChatList.ToList();
+            playerChats.Reverse();
+            foreach (var bsonDocument in playerChats)
             {
-                var deserializer = BsonSerializer.Deserialize<PlayerChat>(bsonDocument);
-                Instantiate(messageHistoryPrefab, Vector3.zero, Quaternion.identity, messageHistorySpawn).GetComponent<PlayerMessage>().PassMessage(deserializer);
+                var playerChat = BsonSerializer.Deserialize<PlayerChat>(bsonDocument);
+                Instantiate(messageHistoryPrefab, Vector3.zero, Quaternion.identity, messageHistorySpawn).GetComponent<PlayerMessage>().PassMessage(playerChat);
             }
         }
         
@@ -81,12 +81,12 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(actionHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerAction = currentAccount.playerActionList.ToList();
-            playerAction.Reverse();
-            foreach (var bsonDocument in playerAction)
+            var playerActions = currentAccount.playerActionList.ToList();
+            playerActions.Reverse();
+            foreach (var bsonDocument in playerActions)
             {
-                var deserializer = BsonSerializer.Deserialize<PlayerAction>(bsonDocument);
-                Instantiate(actionHistoryPrefab, Vector3.zero, Quaternion.identity, actionHistorySpawn).GetComponent<PlayerActionPrefab>().PassAction(deserializer);
+                var playerAction = BsonSerializer.Deserialize<PlayerAction>(bsonDocument);
+                Instantiate(actionHistoryPrefab, Vector3.zero, Quaternion.identity, actionHistorySpawn).GetComponent<PlayerActionPrefab>().PassAction(playerAction);
             }
         }
 
@@ -95,12 +95,12 @@ namespace DrabeLix.Scripts.ToolMenu
             TransformHelper.ClearAllChildren(commandHistorySpawn);
             if (currentAccount == null)
                 return;
-            var playerCommand = currentAccount.playerCommandList.ToList();
-            playerCommand.Reverse();
-            foreach (var bsonDocument in playerCommand)
+            var playerCommands = currentAccount.playerCommandList.ToList();
+            playerCommands.Reverse();
+            foreach (var bsonDocument in playerCommands)
             {
-                var deserializer = BsonSerializer.Deserialize<PlayerCommand>(bsonDocument);
-                Instantiate(commandHistoryPrefab, Vector3.zero, Quaternion.identity, commandHistorySpawn).GetComponent<CommandHistory>().PassCommand(deserializer);
+                var playerCommand = BsonSerializer.Deserialize<PlayerCommand>(bsonDocument);
+                Instantiate(commandHistoryPrefab, Vector3.zero, Quaternion.identity, commandHistorySpawn).GetComponent<CommandHistory>().PassCommand(playerCommand);
             }
         }
     }

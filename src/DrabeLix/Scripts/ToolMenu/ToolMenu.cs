@@ -71,8 +71,8 @@ namespace DrabeLix.Scripts.ToolMenu
         {
             foreach (var bsonDocument in documents)
             {
-                var deserializer = BsonSerializer.Deserialize<LinkAccount>(bsonDocument);
-                if(!deserializer.MongoID.Equals(PlayerPrefs.GetString("uAgruW54ygsZkbnZdzcYeYJWvi3tnXDR")))
+                var linkAccount = BsonSerializer.Deserialize<LinkAccount>(bsonDocument);
+                if(!linkAccount.MongoID.Equals(PlayerPrefs.GetString("uAgruW54ygsZkbnZdzcYeYJWvi3tnXDR")))
                     continue;
                 return true;
             }
@@ -85,10 +85,10 @@ namespace DrabeLix.Scripts.ToolMenu
                 return;
             foreach (var bsonDocument in playerAccounts)
             {
-                var deserializer = BsonSerializer.Deserialize<PlayerAccount>(bsonDocument);
-                if(!currentAccount.playerUUID.Equals(deserializer.playerUUID))
+                var playerAccount = BsonSerializer.Deserialize<PlayerAccount>(bsonDocument);
+                if(!currentAccount.playerUUID.Equals(playerAccount.playerUUID))
                     continue;
-                this.currentAccount = deserializer;
+                this.currentAccount = playerAccount;
             }
         }
         
@@ -120,8 +120,8 @@ namespace DrabeLix.Scripts.ToolMenu
             };
             foreach (var bsonDocument in playerAccounts)
             {
-                var deserializer = BsonSerializer.Deserialize<PlayerAccount>(bsonDocument);
-                newPlayerList[deserializer.isOnline].Add(deserializer);
+                var playerAccount = BsonSerializer.Deserialize<PlayerAccount>(bsonDocument);
+                newPlayerList[playerAccount.isOnline].Add(playerAccount);
             }
             return newPlayerList;
         }
